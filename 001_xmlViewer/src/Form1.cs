@@ -8,6 +8,7 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Text;
 using System.Text.RegularExpressions;
+using IPAStringEditor;
 
 namespace xmlViewer
 {
