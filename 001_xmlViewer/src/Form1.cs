@@ -1553,6 +1553,7 @@ namespace xmlViewer
 							{
 								strBuild.AppendFormat("\r\n");
 							}
+							charno = strBuild.Length;
 							break;
 						default:
 							break;
