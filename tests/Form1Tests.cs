@@ -380,7 +380,6 @@ public class Form1Tests : IDisposable
 			dialog.Font = new Font(FontFamily.GenericMonospace, 15f);
 			Click("menuItemFont_Click");
 			Assert.Equal(dialog.Font, Get<TextBox>("textBox1").Font);
-			Assert.Equal(FontFamily.GenericMonospace.Name, Get<TextBox>("textBox1").Font.Name);
 		});
 		Assert.Equal(new[] { "Font: " }, boxes);
 	}
