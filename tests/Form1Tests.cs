@@ -233,6 +233,8 @@ public class Form1Tests : IDisposable
 			Click("btnRefresh_Click");
 			Assert.Equal(new[] { "Cats sleep", "Dogs bark", "Birds sing" }, ShownLines());
 			Assert.Equal("3 lines, 6 words in a.xml", Get<StatusBar>("statusBar1").Text);
+			// Each line ends in "\r\n", which Windows' TextBox also takes as a line break.
+			Assert.Contains("Cats sleep \r\n", Get<TextBox>("textBox1").Text);
 			Get<RadioButton>("rBtnWithTag").Checked = true;
 			Click("btnRefresh_Click");
 			Assert.Contains("<w lemm=\"dog\" gramm=\"N\" phon=\"dogz\">Dogs</w>", Get<TextBox>("textBox1").Text);
@@ -317,6 +319,12 @@ public class Form1Tests : IDisposable
 			Assert.Equal("0 matches found", Caption2());
 			Search("sli", 5);
 			Assert.Equal(new[] { "Cats <sleep>" }, ShownLines());
+			// The search parses the tagged view, so a DOCTYPE, an empty element and escaped values
+			// must be shown as XML that parses again.
+			ViewData(WriteFile("odd.xml", "<?xml version=\"1.0\"?>\n<!DOCTYPE doc>\n<doc><p><s><w lemm=\"R&amp;B\">R&amp;B</w><pb/>"
+				+ "<w lemm=\"a&lt;b&quot;\">x&lt;y</w></s></p></doc>\n", new UTF8Encoding(false)));
+			Search("R&B", 2);
+			Assert.Equal(new[] { "<R&B> x<y" }, ShownLines());
 		});
 	}
 

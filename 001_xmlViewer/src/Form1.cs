@@ -749,7 +749,7 @@ namespace xmlViewer
 			}
 			catch(Exception ex)
 			{
-				MessageBox.Show("Exception: {0}", ex.ToString());
+				MessageBox.Show("Exception: " + ex.ToString());
 			}
 		}
 
@@ -807,7 +807,7 @@ namespace xmlViewer
 			catch (Exception ex)
 				
 			{
-				MessageBox.Show("Error occurred while validation: " + ex.ToString(), e.GetType().ToString(),MessageBoxButtons.OK,MessageBoxIcon.Warning);
+				MessageBox.Show("Error occurred while validation: " + ex.ToString(), ex.GetType().ToString(),MessageBoxButtons.OK,MessageBoxIcon.Warning);
 			}
 			finally
 			{
@@ -1101,12 +1101,12 @@ namespace xmlViewer
 							// Only sentences are counted as lines.
 							if (xtr.LocalName.Equals("s")) 
 							{
-								strBuild.AppendFormat("\n");
+								strBuild.AppendFormat("\r\n");
 								sNo++;
 							}
 							if (xtr.LocalName.Equals("p")) 
 							{
-								strBuild.AppendFormat("\n");
+								strBuild.AppendFormat("\r\n");
 							}
 							break;
 						default:
@@ -1176,16 +1176,16 @@ namespace xmlViewer
 								for (int i = 0; i < xtr.AttributeCount; i++) 
 								{
 									xtr.MoveToAttribute(i);
-									// Attribute values are written back unescaped between double
-									// quotes.
-									strBuild.AppendFormat(" {0}=\"{1}\"", xtr.Name, xtr.Value);
+									// Attribute values are written back escaped between double
+									// quotes, so the view parses again for the scoped searches.
+									strBuild.AppendFormat(" {0}=\"{1}\"", xtr.Name, xtr.Value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;"));
 								}
 								xtr.MoveToElement();
 							}
-							strBuild.AppendFormat(">");
+							strBuild.AppendFormat(xtr.IsEmptyElement ? "/>" : ">");
 							break;
 						case XmlNodeType.Text: // A text node.
-							strBuild.Append(xtr.Value);
+							strBuild.Append(xtr.Value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;"));
 							break;
 						case XmlNodeType.Comment: //Display the Comment node.
 							strBuild.AppendFormat("<!--{0}-->", xtr.Value);
@@ -1194,7 +1194,7 @@ namespace xmlViewer
 							strBuild.AppendFormat("<?xml {0}?>", xtr.Value);
 							break;
 						case XmlNodeType.DocumentType: //display the DTDs
-							strBuild.AppendFormat(xtr.Name);
+							strBuild.AppendFormat(xtr.Value == "" ? "<!DOCTYPE {0}>" : "<!DOCTYPE {0} [{1}]>", xtr.Name, xtr.Value);
 							break;
 						case XmlNodeType.EndElement: //Display the end tag.
 							strBuild.AppendFormat("</{0}>", xtr.Name);
