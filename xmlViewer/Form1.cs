@@ -985,19 +985,19 @@ namespace xmlViewer
 			btnSbackward.Enabled = false;
 
 			setReg();
-			string verse;
+			string scope;
 			// If nothing is selected, the scope defaults to the whole document. The case labels
 			// must match the combo box item texts exactly.
 			if (comboBox1.SelectedIndex == -1)
 			{
-				verse = "whole document";
+				scope = "whole document";
 			}
 			else
 			{
-				verse = comboBox1.Items[comboBox1.SelectedIndex].ToString();
+				scope = comboBox1.Items[comboBox1.SelectedIndex].ToString();
 			}
 
-			switch(verse)
+			switch(scope)
 			{
 				case "text only (words)":
 					dataOrientedSearch(XmlNodeType.Text,string.Empty);
@@ -1426,16 +1426,16 @@ namespace xmlViewer
 			StringBuilder strBuild = new StringBuilder();
 			int charno = 0;
 			int hitcount = 0;
-			string teXtemp;
+			string taggedText;
 			if (wTags)
 			{
-				teXtemp = textBox1.Text;
+				taggedText = textBox1.Text;
 			} 
 			else 
 			{
 				// When the view is tagless, the search parses the cached tagged text instead. This
 				// needs with_tag to hold the markup built in btnViewData_Click.
-				teXtemp = (string)with_tag[inputFile.ToString()];
+				taggedText = (string)with_tag[inputFile.ToString()];
 			}
 
 			try
@@ -1443,7 +1443,7 @@ namespace xmlViewer
 				XmlParserContext context = new XmlParserContext(null, null, null, XmlSpace.None);
 				// The text is parsed from a string, not from the file, so the search runs on the
 				// rendered tagged view, including any reformatting.
-				xtr = new XmlTextReader(teXtemp, XmlNodeType.Document, context);
+				xtr = new XmlTextReader(taggedText, XmlNodeType.Document, context);
 				xtr.XmlResolver = null;
 				xtr.WhitespaceHandling = WhitespaceHandling.None;
 				int i = 0;
@@ -1512,13 +1512,13 @@ namespace xmlViewer
 										find_flag = false;//resume
 										break;
 									case "Text":
-										int attrPos = 0;
-										int attrLen = 0;
+										int matchPos = 0;
+										int matchLen = 0;
 										string tx = xtr.ReadString();
 										if (reg.Match(tx).Success)
 										{
-											attrPos = reg.Match(tx).Index;
-											attrLen = reg.Match(tx).Length;
+											matchPos = reg.Match(tx).Index;
+											matchLen = reg.Match(tx).Length;
 											strBuild.AppendFormat("{0} ", tx);
 											// The match index is relative to the word text, and
 											// charno is where that word starts in the output. For
@@ -1526,8 +1526,8 @@ namespace xmlViewer
 											// 2, "<" goes in at 12. The ">" goes in at 12+3+1=16,
 											// because the "<" just inserted shifts the text by
 											// one.
-											strBuild.Insert(charno+attrPos, "<");
-											strBuild.Insert(charno+attrPos+attrLen+1, ">");
+											strBuild.Insert(charno+matchPos, "<");
+											strBuild.Insert(charno+matchPos+matchLen+1, ">");
 											hitcount = hitcount + 1;
 											charno = strBuild.Length;
 										}
