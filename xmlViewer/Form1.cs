@@ -780,14 +780,14 @@ namespace xmlViewer
 					Validate(inputFile, ValidationType.None);
 					// An empty string marks a view not yet built. btnRefresh_Click rebuilds the
 					// view when it finds "".
-					with_tag[inputFile.ToString()] = "";
-					without_tag[inputFile.ToString()] = "";
+					with_tag[inputFile] = "";
+					without_tag[inputFile] = "";
 				}
 				// モードによって分ける
 				if (valid)
 				{
 					viewWithTags(Path.GetFullPath(inputFile));
-					with_tag[inputFile.ToString()] = textBox1.Text;// save it to the hashtable.
+					with_tag[inputFile] = textBox1.Text;// save it to the hashtable.
 					wTags = true;
 					textBox1.Focus();
 					textBox1.Select(0, 0);
@@ -1230,9 +1230,9 @@ namespace xmlViewer
 				{
 					// The cache is checked only when switching modes. Pressing Refresh again in
 					// the same mode always rebuilds the view from the file.
-					if (((string)without_tag[inputFile.ToString()]) != "")
+					if (((string)without_tag[inputFile]) != "")
 					{
-						printLines((string)without_tag[inputFile.ToString()],false);
+						printLines((string)without_tag[inputFile],false);
 						textBox1.Focus();
 						textBox1.Select(0, 0);
 						textBox1.ScrollToCaret();
@@ -1260,9 +1260,9 @@ namespace xmlViewer
 			{
 				if (wTags == false)
 				{
-					if (((string)with_tag[inputFile.ToString()]) != "")
+					if (((string)with_tag[inputFile]) != "")
 					{
-						printLines((string)with_tag[inputFile.ToString()],false);
+						printLines((string)with_tag[inputFile],false);
 						textBox1.Focus();
 						textBox1.Select(0, 0);
 						textBox1.ScrollToCaret();
@@ -1435,7 +1435,7 @@ namespace xmlViewer
 			{
 				// When the view is tagless, the search parses the cached tagged text instead. This
 				// needs with_tag to hold the markup built in btnViewData_Click.
-				taggedText = (string)with_tag[inputFile.ToString()];
+				taggedText = (string)with_tag[inputFile];
 			}
 
 			try
@@ -1598,11 +1598,11 @@ namespace xmlViewer
 			{
 				if (this.chkIcase.Checked == true)
 				{
-					this.reg = new Regex(@textSearchString.Text, RegexOptions.IgnoreCase);
+					this.reg = new Regex(textSearchString.Text, RegexOptions.IgnoreCase);
 				}
 				else
 				{
-					this.reg = new Regex(@textSearchString.Text);
+					this.reg = new Regex(textSearchString.Text);
 				}
 			}
 			else
