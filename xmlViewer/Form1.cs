@@ -827,7 +827,7 @@ namespace xmlViewer
 			// start falls back to UTF-8.
 			FileStream file =new FileStream(Path.GetFullPath(filename), FileMode.Open, FileAccess.Read);
 			BinaryReader br = new BinaryReader(file);
-			br.Read(bom, 0, 4);
+			br.Read(bom, 0, bom.Length);
 			br.Close();
 			file.Close();
 
